@@ -209,7 +209,7 @@ namespace WakeOnLanTool
                 // Create a file to write to.
                 File.Create(path).Close();
             }
-            else if (File.Exists(path))
+            if (File.Exists(path))
             {
                 StreamWriter log = new StreamWriter(path);
                 log.WriteLine(ComboBoxHostname.Text);
