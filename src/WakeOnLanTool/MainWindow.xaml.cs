@@ -76,6 +76,7 @@ namespace WakeOnLanTool
             catch
             {
                 CreateTxt();
+                Addto();
             }
         }
 
@@ -99,6 +100,7 @@ namespace WakeOnLanTool
                         }
                         gl_ComputersPath = gl_ComputersPath.TrimEnd();
                         gl_SubnetMask = GetIniLine(line1, "subnetmask", gl_SubnetMask);
+                        WakeOnLanTool_Language = GetIniLine(line1, "Language", WakeOnLanTool_Language);
                         GlSortings = GetIniLine(line1, "sorting", GlSortings);
                         gl_TextTitle = GetIniLine(line1, "TextTitle", gl_TextTitle);
                         gl_TextSelectPc = GetIniLine(line1, "TextSelectPc", gl_TextSelectPc);
@@ -187,11 +189,11 @@ namespace WakeOnLanTool
 
         private void CreateTxt()
         {
-            string path = "C:\\Textdatei";
+            string path = gl_ComputersPath + "\\computers.txt";
             if (!File.Exists(path))
             {
                 // Create a file to write to.
-                File.Create(path);
+                File.Create(path).Close();
             }
             else if (File.Exists(path))
             {
