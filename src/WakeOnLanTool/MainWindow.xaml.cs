@@ -228,10 +228,8 @@ namespace WakeOnLanTool
                     string line;
                     while ((line = reader.ReadLine()) != null)
                     {
-                        string tempComp;
-                        tempComp = line;
-                        ComboBoxHostname.Items.Add(tempComp);
-                        ComboBoxHostname.Text = tempComp;
+                        ComboBoxHostname.Items.Add(line);
+                        ComboBoxHostname.Text = line;
                     }
                 }
 
@@ -281,10 +279,6 @@ namespace WakeOnLanTool
                 string MyIp = System.Net.Dns.GetHostByName(Hostname).AddressList[0].ToString();
                 //Brodcast rechnen
                 //Aus der IP-Adresse eines Hosts z.B. 192.168.1.2 die Brodcast in diesem Fall 192.168.1.255 ausrechnen
-                int len = MyIp.LastIndexOf(".");
-                string IpPrimaryNetwork = MyIp.Substring(0, len);
-                int len2 = IpPrimaryNetwork.LastIndexOf(".");
-                string IpSecondaryNetwork = IpPrimaryNetwork.Substring(0, len2);
                 IPAddress MyIpAddress = IPAddress.Parse(MyIp);
                 IPAddress MySubnetMask = IPAddress.Parse(gl_SubnetMask);
                 BroadcastAddr = GetBroadcastAddress(MyIpAddress, MySubnetMask).ToString();
@@ -334,10 +328,7 @@ namespace WakeOnLanTool
                 {
                     LoggNoResponse(Hostname);
                 }
-                string localmachine = System.Net.Dns.GetHostName();
                 string MyIp = System.Net.Dns.GetHostByName(Hostname).AddressList[0].ToString();
-                string IpPrimaryNetwork = MyIp.Substring(0, MyIp.LastIndexOf('.'));
-                string IpSecondaryNetwork = IpPrimaryNetwork.Substring(0, IpPrimaryNetwork.LastIndexOf('.'));
             }
             catch
             {
@@ -392,12 +383,8 @@ namespace WakeOnLanTool
                 dlg.TextBlockMoreTools.IsEnabled = false;
             }
             dlg.TextBlockMoreTools.Text = "More tools...";
-            // Show dialog as a modal dialog and process the return value when it closes
+            // Show dialog as a modal dialog
             dlg.ShowDialog();
-            if (dlg.DialogResult.HasValue)
-            {
-                bool? Result = dlg.DialogResult.Value;
-            }
         }
 
         /// <summary>
