@@ -195,7 +195,7 @@ namespace WakeOnLanTool
                 // Create a file to write to.
                 File.Create(path).Close();
             }
-            else if (File.Exists(path))
+            else
             {
                 StreamWriter log = new StreamWriter(path);
                 log.WriteLine("");
@@ -362,7 +362,7 @@ namespace WakeOnLanTool
 
         private void MenuItemHelp_Click(object sender, RoutedEventArgs e)
         {
-            if (((MainWindow)Application.Current.MainWindow).WakeOnLanTool_Language == "german")
+            if (WakeOnLanTool_Language == "german")
             {
                 System.Diagnostics.Process.Start("http://de.wol-help.example/wakeonlantool-hilfe.html");
             }
