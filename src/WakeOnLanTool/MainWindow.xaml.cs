@@ -71,19 +71,19 @@ namespace WakeOnLanTool
             try
             {
                 ReadComputersTxt();
-                Addto();
+                LoadLastHost();
             }
             catch
             {
                 CreateTxt();
-                Addto();
+                LoadLastHost();
             }
         }
 
         private void ReadIni(string IniName)
         {
             string line1 = "";
-            string GlSortings = "";
+            string Sorting = "";
             try
             {
                 Encoding ansi = Encoding.GetEncoding(1252);
@@ -101,7 +101,7 @@ namespace WakeOnLanTool
                         gl_ComputersPath = gl_ComputersPath.TrimEnd();
                         gl_SubnetMask = GetIniLine(line1, "subnetmask", gl_SubnetMask);
                         WakeOnLanTool_Language = GetIniLine(line1, "Language", WakeOnLanTool_Language);
-                        GlSortings = GetIniLine(line1, "sorting", GlSortings);
+                        Sorting = GetIniLine(line1, "sorting", Sorting);
                         gl_TextTitle = GetIniLine(line1, "TextTitle", gl_TextTitle);
                         gl_TextSelectPc = GetIniLine(line1, "TextSelectPc", gl_TextSelectPc);
                         gl_TextButtonWakeup = GetIniLine(line1, "TextButtonWakeup", gl_TextButtonWakeup);
@@ -129,7 +129,7 @@ namespace WakeOnLanTool
             }
             catch (Exception)
             { }
-            if (GlSortings.ToLower() == "no")
+            if (Sorting.ToLower() == "no")
             {
                 gl_Sorting = false;
             }
@@ -148,11 +148,11 @@ namespace WakeOnLanTool
             MenuItemAbout.Header = gl_TextMenuHelpAbout;
         }
 
-        private string GetIniLine(string line1, string value1, string oldvalue)
+        private string GetIniLine(string line1, string key, string oldvalue)
         {
             string Outtext = oldvalue;
             int gleich = line1.IndexOf("=");
-            if ((gleich > 0) && (line1.Substring(0, gleich).Trim().ToLower() == value1.ToLower()))
+            if ((gleich > 0) && (line1.Substring(0, gleich).Trim().ToLower() == key.ToLower()))
             {
                 Outtext = line1.Substring(gleich + 1);
             }
@@ -167,12 +167,12 @@ namespace WakeOnLanTool
                 string line;
                 while ((line = reader.ReadLine()) != null)
                 {
-                    string gl_Hostname;
+                    string Hostname;
                     int tab1 = line.IndexOf('\t');
                     if (tab1 > 0)
                     {
-                        gl_Hostname = line.Substring(0, tab1);
-                        MyList.Add(gl_Hostname);
+                        Hostname = line.Substring(0, tab1);
+                        MyList.Add(Hostname);
                     }
                 }
             }
@@ -219,7 +219,7 @@ namespace WakeOnLanTool
             }
         }
 
-        private void Addto()
+        private void LoadLastHost()
         {
             try
             {
