@@ -71,13 +71,12 @@ namespace WakeOnLanTool
             try
             {
                 ReadComputersTxt();
-                LoadLastHost();
             }
             catch
             {
                 CreateTxt();
-                LoadLastHost();
             }
+            LoadLastHost();
         }
 
         private void ReadIni(string IniName)
